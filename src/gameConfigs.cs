@@ -8,7 +8,7 @@ public class gameConfigs : MonoBehaviour {
 	
 	public int AdmobTimer=90;
 	string menuAdImgPath="";
-	string backupLink="http://mg.example/mg/allcomman.xml";
+	string backupLink="https://mg.example/mg/allcomman.xml";
 	public static gameConfigs mee;
 	public static string imgLinkTo,needChartBoost;
 	public static AndroidJavaClass jo;
@@ -243,7 +243,13 @@ public class gameConfigs : MonoBehaviour {
 	}
 	void xmlparseNSetData(string wwwtext){
 		XmlDocument doc= new XmlDocument(); 
-		doc.LoadXml(wwwtext);
+		try{ doc.LoadXml(wwwtext); }catch(XmlException e){ doc=new XmlDocument(); Debug.Log("Unity XMl parse ERROR: "+e.Message); }
+		int mg=ImageLoader.mee.isPortraitGame ? 1 : 2;
+		if(doc.SelectSingleNode("gameconfigs[(mpad/@need!='true' or mpad/@img"+mg+" and mpad/@linkto) and g"+gameXML_ID+"/@st and mg"+mg+"/@linktowithclose and mg"+mg+"/@exitlinkto and (promo/@need!='true' or promo/@popupimg and promo/@linkto)]")==null && wwwtext!=(Resources.Load("allcomman") as TextAsset).text){
+			Debug.Log("Unity XMl incomplete, loading the local one");
+			forlocalXML();
+			return;
+		}
 		
 		Debug.Log("xml taken from S3 server");
 		XmlNode menuAd=doc.SelectNodes("gameconfigs/mpad")[0];

@@ -1,32 +1,48 @@
-// Stand-in for the remote hosts (configuration hosts, image hosts, stats server): an HTTP proxy on this machine
-// that the whole process goes through. It serves files from one folder by name, whatever the host, counts and logs
-// each .php query, and refuses https tunnels, so the https host fails as it does offline.
+// Stand-in for the remote hosts: WWW connects every host to this machine, trusting for https only the certificate
+// made here. A host's files are served from the folder of its name; .php queries are counted and logged.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
+using UnityEngine;
 
 public static class StandInServer {
 	static Dictionary<string, int> counts = new Dictionary<string, int>();
 	public static void start(string folder){
-		TcpListener t = new TcpListener(IPAddress.Loopback, 0);
+		TcpListener t = new TcpListener(IPAddress.Loopback, 0), h = new TcpListener(IPAddress.Loopback, 0);
 		t.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)t.LocalEndpoint).Port + "/";
-		t.Stop();
+		h.Start();
+		int http = ((IPEndPoint)h.LocalEndpoint).Port, https = ((IPEndPoint)t.LocalEndpoint).Port;
+		h.Stop();
 		HttpListener l = new HttpListener();
-		l.Prefixes.Add(url.Replace("127.0.0.1", "*"));
+		l.Prefixes.Add("http://*:" + http + "/");
 		l.Start();
-		HttpClient.DefaultProxy = new WebProxy(url);
+		X509Certificate2 cert = new CertificateRequest("CN=stand-in", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+		WWW.handler = new SocketsHttpHandler {
+			ConnectCallback = async (c, k) => { TcpClient s = new TcpClient(); await s.ConnectAsync(IPAddress.Loopback, c.DnsEndPoint.Port == 443 ? https : http); return s.GetStream(); },
+			SslOptions = { RemoteCertificateValidationCallback = (o, c, ch, e) => c.GetCertHashString() == cert.GetCertHashString() }
+		};
 		new Thread(() => { while(true) serve(l.GetContext(), folder); }) { IsBackground = true }.Start();
+		new Thread(() => { while(true) tunnel(t.AcceptTcpClient(), cert, http); }) { IsBackground = true }.Start();
+	}
+	static async void tunnel(TcpClient c, X509Certificate2 cert, int http){
+		SslStream s = new SslStream(c.GetStream());
+		await s.AuthenticateAsServerAsync(cert);
+		Console.WriteLine("stand-in server: https " + s.TargetHostName);
+		NetworkStream p = new TcpClient("127.0.0.1", http).GetStream();
+		_ = p.CopyToAsync(s);
+		await s.CopyToAsync(p);
 	}
 	static void serve(HttpListenerContext c, string folder){
-		string name = Path.GetFileName(c.Request.Url.AbsolutePath), f = Path.Combine(folder, name);
+		string name = Path.GetFileName(c.Request.Url.AbsolutePath), f = Path.Combine(folder, c.Request.Url.Host, name);
 		byte[] body = new byte[0];
-		if(c.Request.HttpMethod == "CONNECT") c.Response.StatusCode = 403;
-		else if(name.EndsWith(".php")){
+		if(name.EndsWith(".php")){
 			int n = counts[name] = counts.GetValueOrDefault(name) + 1;
 			Console.WriteLine("stand-in server: " + name + c.Request.Url.Query + " (" + n + ")");
 		}

@@ -70,9 +70,10 @@ namespace UnityEngine {
 	public class WWW {
 		public string text, error;
 		byte[] bytes;
+		public static HttpMessageHandler handler = new HttpClientHandler();
 		public WWW(string url){
 			try {
-				HttpResponseMessage r = new HttpClient().GetAsync(url).Result;
+				HttpResponseMessage r = new HttpClient(handler, false).GetAsync(url).Result;
 				bytes = r.Content.ReadAsByteArrayAsync().Result;
 				text = System.Text.Encoding.UTF8.GetString(bytes);
 				if(!r.IsSuccessStatusCode) error = (int)r.StatusCode + " " + r.ReasonPhrase;
@@ -111,15 +112,12 @@ namespace UnityEngine {
 		public static void OpenURL(string u){ Debug.Log("Application.OpenURL " + u); }
 		public static void LoadLevel(string n){ loadedLevelName = n; Debug.Log("Application.LoadLevel " + n); }
 	}
-	public struct Vector2 {
-		public float x, y;
-		public Vector2(float x, float y){ this.x = x; this.y = y; }
-	}
+	public struct Vector2 { public float x, y; }
 	public struct Vector3 {
 		public float x, y, z;
 		public static Vector3 zero = new Vector3();
 		public Vector3(float x, float y, float z){ this.x = x; this.y = y; this.z = z; }
-		public static implicit operator Vector2(Vector3 v){ return new Vector2(v.x, v.y); }
+		public static implicit operator Vector2(Vector3 v){ return new Vector2 { x = v.x, y = v.y }; }
 	}
 	public struct Rect {
 		public float x, y, width, height;

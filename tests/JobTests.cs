@@ -21,10 +21,10 @@ public class JobTests {
 
 	// a copy of stubs/www with its configuration edited and the named files left out
 	static string folder(Func<string, string> edit, params string[] without){
-		string d = Directory.CreateTempSubdirectory().FullName;
-		foreach(string f in Directory.GetFiles(www))
-			if(Array.IndexOf(without, Path.GetFileName(f)) < 0) File.Copy(f, Path.Combine(d, Path.GetFileName(f)));
-		string x = Path.Combine(d, "allcomman.xml");
+		string d = Directory.CreateTempSubdirectory().FullName, h = Directory.CreateDirectory(Path.Combine(d, "mg.example")).FullName;
+		foreach(string f in Directory.GetFiles(Path.Combine(www, "mg.example")))
+			if(Array.IndexOf(without, Path.GetFileName(f)) < 0) File.Copy(f, Path.Combine(h, Path.GetFileName(f)));
+		string x = Path.Combine(h, "allcomman.xml");
 		if(File.Exists(x)) File.WriteAllText(x, edit(File.ReadAllText(x)));
 		return d;
 	}
@@ -40,6 +40,7 @@ public class JobTests {
 	public void startUpReadsTheBackupHostElseTheBundledCopy(){
 		string o = run("");
 		Assert.Contains("Analytics event gamexml/s3error", o);
+		Assert.Contains("stand-in server: https mg.example", o);
 		Assert.Contains("Balutm xml is loading from backup bribevia", o);
 		Assert.Contains("menu link to market://details?id=com.example.menuadgame", o);
 		Assert.Contains("balutm Action Menu=Actionchartboost", o);
@@ -52,6 +53,12 @@ public class JobTests {
 		Assert.Contains("balutm No need menuAd going menu", o);
 		Assert.Contains("Application.LoadLevel cartMenu", o);
 		Assert.DoesNotContain("menu link to", o);
+
+		foreach(Func<string, string> bad in new Func<string, string>[] { x => x.Remove(40), x => x.Replace("<g1", "<gx") }){
+			o = run("", folder(bad));
+			Assert.Contains("Unity XMl incomplete, loading the local one", o);
+			Assert.Contains("Application.LoadLevel cartMenu", o);
+		}
 	}
 
 	[Fact]
