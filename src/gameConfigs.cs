@@ -21,7 +21,7 @@ public class gameConfigs : MonoBehaviour {
 	string actionn="";
 	string popupImgLink="";
 	int k;
-	GameObject menuImg;
+	GameObject popupImg;
 	public string gameName="yourgamename";
 	public string localNotifText="Tap to run now..";
 	void Awake(){
@@ -138,27 +138,27 @@ public class gameConfigs : MonoBehaviour {
 				print("balatm requesteddd admob...");
 				firstTimeAdmob=false;
 			}
-			if(menuImg)	menuImg.SetActive(false);
+			if(popupImg)	popupImg.SetActive(false);
 		}else if(actionn==INGAME_page){
 			loadActions(INGAMEfs);
 			jo = new AndroidJavaClass("com.example.passmsg.MainActivity");
 			jo.CallStatic("GPLUS","f");
 			print("balatm Inmgame...");
-			if(menuImg)	menuImg.SetActive(false);
+			if(popupImg)	popupImg.SetActive(false);
 			Analytics.gua.sendEventHit("pagesn", "INGame", null, -1);
 		}else if(actionn==LEVELCOMPLETE_page){
 			loadActions(LEVELCOMPLETEfs);
 			print("balatm in LEVELCOMPLETE_page");
 			jo = new AndroidJavaClass("com.example.passmsg.MainActivity");
 			jo.CallStatic("GPLUS","true");
-			if(menuImg)	menuImg.SetActive(true);
+			if(popupImg)	popupImg.SetActive(true);
 			Analytics.gua.sendEventHit("pagesn", "LComplete", null, -1);
 		}else if(actionn==LEVELFAIL_page){
 			loadActions(LEVELFAILfs);
 			print("balatm in LEVELFAIL_page");
 			jo = new AndroidJavaClass("com.example.passmsg.MainActivity");
 			jo.CallStatic("GPLUS","true");
-			if(menuImg)	menuImg.SetActive(true);
+			if(popupImg)	popupImg.SetActive(true);
 			Analytics.gua.sendEventHit("pagesn", "LFail", null, -1);
 		}
 	}
@@ -215,21 +215,21 @@ public class gameConfigs : MonoBehaviour {
 			}
 		}
 	}
-	IEnumerator LoadPopup(string popupImg) {
+	IEnumerator LoadPopup(string popupImgPath) {
 		Debug.Log("----- IEnumerator LoadImage----:"+"imgg");
-		WWW wwwLoadImage = new WWW(popupImg);
+		WWW wwwLoadImage = new WWW(popupImgPath);
 		yield return wwwLoadImage;
 		
 		if (wwwLoadImage.error == null){
 			
-			menuImg=new GameObject();	
-			DontDestroyOnLoad(menuImg);	
-			menuImg.AddComponent ("GUITexture");
-			menuImg.transform.localScale=Vector3.zero;
-			menuImg.guiTexture.pixelInset=new Rect (0,0,Screen.width*.18f,Screen.width*.18f);
-			menuImg.transform.position=  new Vector3(.78f,.38f,11f);
-			menuImg.guiTexture.texture = wwwLoadImage.texture; 
-			menuImg.SetActive(false);
+			popupImg=new GameObject();	
+			DontDestroyOnLoad(popupImg);	
+			popupImg.AddComponent ("GUITexture");
+			popupImg.transform.localScale=Vector3.zero;
+			popupImg.guiTexture.pixelInset=new Rect (0,0,Screen.width*.18f,Screen.width*.18f);
+			popupImg.transform.position=  new Vector3(.78f,.38f,11f);
+			popupImg.guiTexture.texture = wwwLoadImage.texture; 
+			popupImg.SetActive(false);
 			
 			
 		}else{
@@ -322,16 +322,16 @@ public class gameConfigs : MonoBehaviour {
 		localnotif();
 	}
 	public void setPoupPos(float xx,float yy,int zz){
-		if(menuImg)
-			menuImg.transform.position=new Vector3(xx,yy,zz);
+		if(popupImg)
+			popupImg.transform.position=new Vector3(xx,yy,zz);
 	}
 	public void setPoupSize(float allsize){
-		if(menuImg)
-			menuImg.guiTexture.pixelInset=new Rect (0,0,Screen.width*allsize,Screen.width*allsize);
+		if(popupImg)
+			popupImg.guiTexture.pixelInset=new Rect (0,0,Screen.width*allsize,Screen.width*allsize);
 	}
 	public void hidePoup(){
-		if(menuImg && menuImg.activeInHierarchy)
-			menuImg.SetActive(false);
+		if(popupImg && popupImg.activeInHierarchy)
+			popupImg.SetActive(false);
 	}
 	
 	
@@ -366,9 +366,9 @@ public class gameConfigs : MonoBehaviour {
 		}
 	}
 	void MovementControl(Vector2 position){
-		if(menuImg)
-			if(menuImg && menuImg.guiTexture && menuImg.activeInHierarchy)
-				if(menuImg.guiTexture.GetScreenRect().Contains(position)){
+		if(popupImg)
+			if(popupImg && popupImg.guiTexture && popupImg.activeInHierarchy)
+				if(popupImg.guiTexture.GetScreenRect().Contains(position)){
 					Analytics.gua.sendEventHit("pages", "popupadclick", null, -1);
 					mee.clickstorePHP(popupImgLink.Split('=')[1],"mgpopup");
 					if(popupImgLink.Contains("referrer")){
