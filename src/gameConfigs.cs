@@ -13,8 +13,8 @@ public class gameConfigs : MonoBehaviour {
 	public static string imgLinkTo,needChartBoost;
 	public static AndroidJavaClass jo;
 	public int gameXML_ID=0;
-	float adshowenAt=-90;
-	int requestAt=75;//should be lesser than ::::: adshowenAt + AdmobTimer
+	float adShownAt=-90;
+	int requestAt=75;//should be lesser than ::::: adShownAt + AdmobTimer
 	public int ratingTimeInSec=180;
 	float popUpTiming=1;	
 	bool needMenuAd=false;
@@ -71,11 +71,11 @@ public class gameConfigs : MonoBehaviour {
 			forlocalXML();	
 		}
 	}
-	void showAbMobAdFinal5(){
+	void showAdMobAd(){
 		
 		print("balatm showAbMobAd in showAbMobAdFinal");
-		if(Time.time > adshowenAt+AdmobTimer && (PlayerPrefs.GetString(NoAdsDone)!="true")){
-			adshowenAt=Time.time;
+		if(Time.time > adShownAt+AdmobTimer && (PlayerPrefs.GetString(NoAdsDone)!="true")){
+			adShownAt=Time.time;
 			print("balatm unity showing admob1");
 			jo = new AndroidJavaClass("com.example.passmsg.MainActivity");
 			jo.CallStatic("SHOWADMOB");
@@ -167,7 +167,7 @@ public class gameConfigs : MonoBehaviour {
 			actionn= allActions[k];
 			Debug.Log("unity Run Action****************"+actionn);
 			if(actionn==ACTION_Admob){			
-				showAbMobAdFinal5();
+				showAdMobAd();
 			}
 			else if(actionn==ACTION_Chart){
 				if(PlayerPrefs.GetString(NoAdsDone)!="true")
@@ -300,11 +300,11 @@ public class gameConfigs : MonoBehaviour {
 		
 		requestAt = AdmobTimer -15 ;//;  15 sec before 
 		
-		adshowenAt=-AdmobTimer;
+		adShownAt=-AdmobTimer;
 		popUpTiming=Time.time;
 		
 		
-		print("Pellato(TM) Adsetup_Version_5.5 Jan 2015, this Should Be ONE time only ***********balatm.requestAt:" + requestAt+ "adshowenAt:" +adshowenAt);
+		print("Pellato(TM) Adsetup_Version_5.5 Jan 2015, this Should Be ONE time only ***********balatm.requestAt:" + requestAt+ "adShownAt:" +adShownAt);
 		//END : - Admob Setup
 		
 		if(ForMobile){
