@@ -102,7 +102,7 @@ public class gameConfigs : MonoBehaviour {
 		jo.CallStatic("LOADADMOB");
 		print("balatm requesteddd admob...");
 	}
-	void forRateCheck(){
+	void checkBackKey(){
 		if(Input.GetKeyDown(KeyCode.Escape)){
 			Debug.Log("unity Clicked...onEscp");
 			Application.Quit(); 
@@ -116,9 +116,9 @@ public class gameConfigs : MonoBehaviour {
 	// Update is called once per frame
 	void Update()
 	{
-		forRateCheck();
+		checkBackKey();
 		if (Input.GetMouseButtonUp(0))
-			MovementControl(Input.mousePosition);
+			checkPopupClick(Input.mousePosition);
 	}
 	
 	public void runActions(string actionn){
@@ -365,7 +365,7 @@ public class gameConfigs : MonoBehaviour {
 			
 		}
 	}
-	void MovementControl(Vector2 position){
+	void checkPopupClick(Vector2 position){
 		if(popupImg)
 			if(popupImg && popupImg.guiTexture && popupImg.activeInHierarchy)
 				if(popupImg.guiTexture.GetScreenRect().Contains(position)){
