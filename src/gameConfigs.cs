@@ -366,17 +366,16 @@ public class gameConfigs : MonoBehaviour {
 		}
 	}
 	void checkPopupClick(Vector2 position){
-		if(popupImg)
-			if(popupImg && popupImg.guiTexture && popupImg.activeInHierarchy)
-				if(popupImg.guiTexture.GetScreenRect().Contains(position)){
-					Analytics.gua.sendEventHit("pages", "popupadclick", null, -1);
-					mee.clickstorePHP(popupImgLink.Split('=')[1],"mgpopup");
-					if(popupImgLink.Contains("referrer")){
-						Application.OpenURL(popupImgLink);
-					}
-					else
-						Application.OpenURL(popupImgLink+"&referrer="+gamePackageID+"_mgpopup");
+		if(popupImg && popupImg.guiTexture && popupImg.activeInHierarchy)
+			if(popupImg.guiTexture.GetScreenRect().Contains(position)){
+				Analytics.gua.sendEventHit("pages", "popupadclick", null, -1);
+				mee.clickstorePHP(popupImgLink.Split('=')[1],"mgpopup");
+				if(popupImgLink.Contains("referrer")){
+					Application.OpenURL(popupImgLink);
 				}
+				else
+					Application.OpenURL(popupImgLink+"&referrer="+gamePackageID+"_mgpopup");
+			}
 	}
 	
 	public static bool ForMobile=true;
